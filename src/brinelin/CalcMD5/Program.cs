@@ -43,7 +43,7 @@ namespace CalcMD5
     static void Main(string[] args)
     {
       String strCompareDate = Environment.CurrentDirectory;
-      string webFileCfgPath = strCompareDate + @"\webfileconfigure.txt";
+      string webFileCfgPath = Path.Combine(strCompareDate, "webfileconfigure.txt");
       if(File.Exists(webFileCfgPath))
       {
         File.Delete(webFileCfgPath);
@@ -60,7 +60,7 @@ namespace CalcMD5
           MyFile tmpFile = new MyFile();
           tmpFile.Name = Path.GetFileName(filePath);
           string path = Path.GetDirectoryName(filePath).Replace(strCompareDate, "");
-          if(path.Length > 0 && path.Substring(0,1).Equals(@"\"))
+          if(path.Length > 0 && path.Substring(0,1).Equals(Path.DirectorySeparatorChar.ToString()))
           {
             path = path.Substring(1);
           }
