@@ -42,14 +42,14 @@ namespace CalcMD5
   {
     static void Main(string[] args)
     {
-      String strCompareDate = Environment.CurrentDirectory;
-      string webFileCfgPath = Path.Combine(strCompareDate, "webfileconfigure.txt");
+      String strCompareDir = Environment.CurrentDirectory;
+      string webFileCfgPath = Path.Combine(strCompareDir, "webfileconfigure.txt");
       if(File.Exists(webFileCfgPath))
       {
         File.Delete(webFileCfgPath);
       }
       List<MyFile> listFile = new List<MyFile>();
-      ArrayList arrayListStr = GetAll(new DirectoryInfo(strCompareDate));
+      ArrayList arrayListStr = GetAll(new DirectoryInfo(strCompareDir));
       for (int i = 0; i < arrayListStr.Count; i++)
       {
         string filePath = arrayListStr[i].ToString();
@@ -59,7 +59,7 @@ namespace CalcMD5
           string md5 = GetMD5HashFromFile(filePath);
           MyFile tmpFile = new MyFile();
           tmpFile.Name = Path.GetFileName(filePath);
-          string path = Path.GetDirectoryName(filePath).Replace(strCompareDate, "");
+          string path = Path.GetDirectoryName(filePath).Replace(strCompareDir, "");
           if(path.Length > 0 && path.Substring(0,1).Equals(Path.DirectorySeparatorChar.ToString()))
           {
             path = path.Substring(1);
