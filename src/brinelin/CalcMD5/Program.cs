@@ -53,7 +53,6 @@ namespace CalcMD5
       for (int i = 0; i < arrayListStr.Count; i++)
       {
         string filePath = arrayListStr[i].ToString();
-        string fileExtion = Path.GetExtension(filePath).ToLower();
         try
         {
           string md5 = GetMD5HashFromFile(filePath);
